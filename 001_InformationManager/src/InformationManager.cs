@@ -403,7 +403,7 @@ namespace InformationManager
         //情報XMLリーダー取得
         private XmlTextReader getInformationXmlReader()
         {
-            if (m_RegHelper.getInformationCheckDate() < RegistryHelper.m_DateTimeNow || isLoacalDataExists() == false)
+            if (isLoacalDataExists() == false || m_RegHelper.getInformationCheckDate() < RegistryHelper.m_DateTimeNow)
             {
                 m_RegHelper.refreshInformationCheckDate();
                 string strWebpath = m_RegHelper.getInformationUri() + m_InfoXmlName;
