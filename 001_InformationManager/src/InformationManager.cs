@@ -19,6 +19,8 @@ namespace InformationManager
         static string m_StrLimitedNews = "";
         static string m_StrDictionaryUpdateUri = "";
         static string m_StrTranslatorUpdateUri = "";
+        static int m_DictionaryUpdateId = 0;
+        static string m_TranslatorUpdateId = "";
 
         // ローカルパス
         const string m_DataFilePath = "\\_data.dat";
@@ -149,7 +151,7 @@ namespace InformationManager
         //辞書アップデートURI
         public string getDictionaryUpdateUri(int dictId)
         {
-            if(m_StrDictionaryUpdateUri == "")
+            if(m_StrDictionaryUpdateUri == "" || m_DictionaryUpdateId != dictId)
                 hasDictionaryUpdate(dictId);
 
             return m_StrDictionaryUpdateUri;
@@ -159,6 +161,8 @@ namespace InformationManager
         public bool hasDictionaryUpdate(int dictId)
         {
             bool bReturn = false;
+            m_StrDictionaryUpdateUri = "";
+            m_DictionaryUpdateId = dictId;
 
             if(m_CheckerOption[2] == 0)
                 return bReturn;
@@ -228,7 +232,7 @@ namespace InformationManager
         //翻訳アップデートURI
         public string getTranslatorUpdateUri(string productId)
         {
-            if(m_StrTranslatorUpdateUri == "")
+            if(m_StrTranslatorUpdateUri == "" || m_TranslatorUpdateId != productId)
                 hasTranslatorUpdate(productId);
 
             return m_StrTranslatorUpdateUri;
@@ -239,6 +243,8 @@ namespace InformationManager
         public bool hasTranslatorUpdate(string productId)
         {
             bool bReturn = false;
+            m_StrTranslatorUpdateUri = "";
+            m_TranslatorUpdateId = productId;
 
             if(m_CheckerOption[2] == 0)
                 return bReturn;
@@ -417,7 +423,7 @@ namespace InformationManager
                 }
                 catch(Exception)
                 {
-                    return null;
+                    // 取得できない場合は、ローカルのデータを使用する
                 }
 
                 if (resStream != null)
