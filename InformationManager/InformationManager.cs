@@ -35,7 +35,7 @@ namespace InformationManager
         string m_InfoDataFullPath = "";
 
         // 通知リスト
-        System.Collections.ArrayList m_ArrayList = new System.Collections.ArrayList();
+        System.Collections.ArrayList m_UpdateList = new System.Collections.ArrayList();
 
         // チェック対象オプション
         byte [] m_CheckerOption = new byte[3];
@@ -142,10 +142,10 @@ namespace InformationManager
         //アップデート情報リスト取得 (情報がない場合は、新規にダウンロードを行う)
         public System.Collections.ArrayList getUpdateData()
         {
-            if(m_ArrayList.Count <= 0)
+            if(m_UpdateList.Count <= 0)
                 loadInformationData();
 
-            return m_ArrayList;
+            return m_UpdateList;
         }
 
         //辞書アップデートURI
@@ -382,8 +382,7 @@ namespace InformationManager
 
 								foreach (string id in idList)
 								{
-									bool hasProduct = m_IdHash.ContainsKey(id);
-									if (hasProduct)
+									if (m_IdHash.ContainsKey(id))
 									{
 										int limitedDate = Int32.Parse(reader.GetAttribute("DATE"));
 										if (limitedDate > lastResCheckDate && limitedDate <= RegistryHelper.m_DateTimeNow)
@@ -409,7 +408,7 @@ namespace InformationManager
         //情報XMLリーダー取得
         private XmlTextReader getInformationXmlReader()
         {
-            if (isLoacalDataExists() == false || m_RegHelper.getInformationCheckDate() < RegistryHelper.m_DateTimeNow)
+            if (isLocalDataExists() == false || m_RegHelper.getInformationCheckDate() < RegistryHelper.m_DateTimeNow)
             {
                 m_RegHelper.refreshInformationCheckDate();
                 string strWebpath = m_RegHelper.getInformationUri() + m_InfoXmlName;
@@ -478,7 +477,7 @@ namespace InformationManager
         }
 
         /*内部処理*/
-        private bool isLoacalDataExists()
+        private bool isLocalDataExists()
         {
             bool bReturn = true;
 
@@ -585,7 +584,7 @@ namespace InformationManager
                                                 itemUpdate.linkUrl = reader.GetAttribute("UPDATEURI");
                                             }
 
-                                            m_ArrayList.Add(itemUpdate);
+                                            m_UpdateList.Add(itemUpdate);
                                             m_IdHash.Add(id, null);
                                         }
                                     }

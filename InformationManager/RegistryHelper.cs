@@ -21,7 +21,7 @@ namespace InformationManager
         static RegistryHelper()
         {
             DateTime time = DateTime.Now;
-            m_DateTimeNow = time.Year * 10000 + DateTime.Now.Month * 100 + DateTime.Now.Day;
+            m_DateTimeNow = time.Year * 10000 + time.Month * 100 + time.Day;
         }
         //==============================================================
 
