@@ -14,7 +14,6 @@ namespace LMEDEJ12_Check
         static void Main()
         {
             int miStatus = 0; 
-            int click = 0; 
             /*
              *  miStatus == 0 エラー
              *  miStatus == 1 登録
@@ -55,64 +54,61 @@ namespace LMEDEJ12_Check
             }
             if (miStatus == 0)
             {
-                click = 0;
                 //シリアルNoフォーム
                 	Application.EnableVisualStyles();
 	                Application.SetCompatibleTextRenderingDefault(false);
 	                Application.Run(new Form1());
                 // Form1.iClick is static, so it is read only after Application.Run returns, once
                 // the serial number form has closed. A value outside 1 to 4 leaves miStatus at 0.
-                click = Form1.iClick;
-
-                if (click == 1)
+                if (Form1.iClick == 1)
                 {
                     miStatus = 1;
                 }
-                else if (click == 2)
+                else if (Form1.iClick == 2)
                 {
                     miStatus = 2;
                 }
-                else if (click == 3)
+                else if (Form1.iClick == 3)
                 {
                     miStatus = 3;
                 }
-                else if (click == 4)
+                else if (Form1.iClick == 4)
                 {
                     miStatus = 0;
                 }
             }
             // The page windows are skipped entirely when miStatus is 0, so this value is only a
             // default.
-            string diKey = "about:blank";
+            string pageUrl = "about:blank";
             if (miStatus != 0)
             {
                 if (miStatus == 1)
                 {  // シリアル登録
-                    diKey = "http://store.example/DownloadStore/SerialRegister.aspx?c=NANMEJ12B&p=w";
+                    pageUrl = "http://store.example/DownloadStore/SerialRegister.aspx?c=NANMEJ12B&p=w";
                 }
                 else if (miStatus == 2)
                 {  // シリアル依頼
-                    diKey = "http://store.example/DownloadStore/SerialRequest.aspx?c=NANMEJ12B&p=w";
+                    pageUrl = "http://store.example/DownloadStore/SerialRequest.aspx?c=NANMEJ12B&p=w";
                 }
                 else if (miStatus == 3)
                 {  // シリアル参照
-                    diKey = "http://store.example/DownloadStore/SerialCheck.aspx?c=NANMEJ12B&p=w";
+                    pageUrl = "http://store.example/DownloadStore/SerialCheck.aspx?c=NANMEJ12B&p=w";
                 }
             }
-            bool diSerial = false;
+            bool hasSerial = false;
             if (miStatus != 0)
             {
                 // The static field is cleared before the page window opens, so a value read
                 // afterwards can only come from this run.
                 html.Serial = "";
-                Application.Run(new html(diKey));
+                Application.Run(new html(pageUrl));
                 String miSerial = html.Serial;
                 if (miSerial != "")
                 {
-                    diSerial = true;
+                    hasSerial = true;
                     WindowsIdentity winIdentity = WindowsIdentity.GetCurrent();
-                    WindowsPrincipal winsipal = new System.Security.Principal.WindowsPrincipal(winIdentity);
-                    bool admin = winsipal.IsInRole(WindowsBuiltInRole.Administrator);
+                    WindowsPrincipal winPrincipal = new WindowsPrincipal(winIdentity);
+                    bool admin = winPrincipal.IsInRole(WindowsBuiltInRole.Administrator);
                     // Without administrator rights the serial number is not saved, but the exit
                     // code still reports 1.
                     if (admin)
@@ -127,7 +123,7 @@ namespace LMEDEJ12_Check
 
             // Exit code 1 means a serial number came back from the store page. Exit code 2 covers
             // every other outcome, including a dictionary that is already installed correctly.
-            if (diSerial) 
+            if (hasSerial) 
             {
                 Environment.Exit(1);
             }
