@@ -118,7 +118,7 @@ namespace InformationManager
                                         {
                                             if(m_IdHash.ContainsKey(idValue) == true && date <= RegistryHelper.m_DateTimeNow)
                                             {
-                                                sr = new System.IO.StreamReader(request.OpenRead(strNewsUpdateArea + name), Encoding.Default);
+                                                sr = new StreamReader(request.OpenRead(strNewsUpdateArea + name), Encoding.Default);
                                                 m_StrLimitedNews += sr.ReadToEnd();
                                                 sr.Close();
                                                 break;
@@ -199,7 +199,7 @@ namespace InformationManager
                                     {
                                         string productInfoUri = m_RegHelper.getStringValue(childDir, reader.GetAttribute("KEY"));
 
-                                        if (System.IO.File.Exists(productInfoUri))
+                                        if (File.Exists(productInfoUri))
                                         {
                                             iOldUpdateVer = m_RegHelper.getIntValue(childDir, reader.GetAttribute("OLDUPDATE"));
                                             if (iOldUpdateVer == 0)
@@ -285,7 +285,7 @@ namespace InformationManager
                                     {
 	                                    productInfoUri = m_RegHelper.getStringValue(childDir, reader.GetAttribute("KEY"));
 
-    	                                if(System.IO.File.Exists(productInfoUri))
+    	                                if(File.Exists(productInfoUri))
 						                {
                                             iOldUpdateVer = m_RegHelper.getIntValue(childDir, reader.GetAttribute("OLDUPDATE"));
 						                    if(iOldUpdateVer == 0)
@@ -309,7 +309,7 @@ namespace InformationManager
                                     {
 	                                    productInfoUri = m_RegHelper.getStringValue(childDir, reader.GetAttribute("KEY"));
 
-    	                                if(System.IO.File.Exists(productInfoUri))
+    	                                if(File.Exists(productInfoUri))
 						                {
                                             iOldUpdateVer = m_RegHelper.getIntValue(childDir, reader.GetAttribute("OLDUPDATE"));
 						                    if(iOldUpdateVer == 0)
@@ -539,7 +539,7 @@ namespace InformationManager
                                     childDir = parentDir + reader.GetAttribute("CHILD");
                                     strProductInfoUri = m_RegHelper.getStringValue(childDir, reader.GetAttribute("KEY"));
                                     id = reader.GetAttribute("ID");
-                                    if (System.IO.File.Exists(strProductInfoUri) && m_IdHash.Contains(id) == false)
+                                    if (File.Exists(strProductInfoUri) && m_IdHash.Contains(id) == false)
                                     {
                                         string strAppName = reader.GetAttribute("NAME");
                                         if (type.Equals("TRANSLATION"))
